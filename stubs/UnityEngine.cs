@@ -82,20 +82,11 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a = 1f)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
-
-        public static Color red => new Color(1f, 0f, 0f);
+        public static Color red => new Color { r = 1f, a = 1f };
     }
 
     public struct Vector3
     {
-        public float x, y, z;
     }
 
     /// <summary>

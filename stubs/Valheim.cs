@@ -83,7 +83,7 @@ public class ItemDrop : MonoBehaviour
         {
             public string m_name = "";
             public string m_description = "";
-            public Sprite[] m_icons = new Sprite[0];
+            public Sprite[] m_icons;
             public StatusEffect m_equipStatusEffect;
         }
     }
@@ -95,7 +95,7 @@ public class Recipe : ScriptableObject
     // The game names a crafting station piece here; the stand-in keeps its prefab name.
     public string m_craftingStation;
     public string m_repairStation;
-    public Requirement[] m_resources = new Requirement[0];
+    public Requirement[] m_resources;
 
     public class Requirement
     {
