@@ -205,7 +205,7 @@ namespace QuanoDex
             // skill value is added flat to the BloodMagic and ElementalMagic levels. 1.3
             // multiplies eitr regen.
             status1.SetEitr(50f);
-            status1.SetSkill(11f);
+            status1.SetSkill(10f);
             status1.SetRegenModifier(1.3f);
             zaltevoNecklaceMageShared.m_equipStatusEffect = status1;
 

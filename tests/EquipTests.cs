@@ -59,7 +59,7 @@ namespace QuanoDex.Tests
             seman.ModifySkillLevel(Skills.SkillType.ElementalMagic, ref elemental);
             seman.ModifySkillLevel(Skills.SkillType.Swords, ref swords);
             seman.ModifyEitrRegen(ref eitrRegen);
-            Assert.Equal((31f, 31f, 20f), (blood, elemental, swords));
+            Assert.Equal((30f, 30f, 20f), (blood, elemental, swords));
             Assert.Equal(1.3, eitrRegen, 4);
         }
 
