@@ -157,15 +157,15 @@ namespace QuanoDex
             ItemDrop.ItemData.SharedData zaltevoNecklaceDPSShared = zaltevoNecklaceDPSPrefab.GetComponent<ItemDrop>().m_itemData.m_shared;
             zaltevoNecklaceDPSShared.m_icons = new Sprite[] { zaltevoNecklaceDPSIcon };
             // StatusEffect is a ScriptableObject, so it has to be created through CreateInstance.
-            var status = ScriptableObject.CreateInstance<SE_CollierZaltevoDPS>();
-            status.name = "SE_CollierZaltevo_DPS";
-            status.m_name = "Collier du Carnage";
-            status.m_icon = zaltevoNecklaceDPSIcon;
-            status.m_tooltip = "+15% de dégâts totaux et +10% de régénération d'endurance.";
+            var zaltevoNecklaceDPSStatusEffect = ScriptableObject.CreateInstance<SE_CollierZaltevoDPS>();
+            zaltevoNecklaceDPSStatusEffect.name = "SE_CollierZaltevo_DPS";
+            zaltevoNecklaceDPSStatusEffect.m_name = "Collier du Carnage";
+            zaltevoNecklaceDPSStatusEffect.m_icon = zaltevoNecklaceDPSIcon;
+            zaltevoNecklaceDPSStatusEffect.m_tooltip = "+15% de dégâts totaux et +10% de régénération d'endurance.";
             // 1.15 scales every damage type of each attack by +15%. 1.1 multiplies stamina regen.
-            status.SetDamageMultiplier(1.15f);
-            status.SetStaminaRegenMultiplier(1.1f);
-            zaltevoNecklaceDPSShared.m_equipStatusEffect = status;
+            zaltevoNecklaceDPSStatusEffect.SetDamageMultiplier(1.15f);
+            zaltevoNecklaceDPSStatusEffect.SetStaminaRegenMultiplier(1.1f);
+            zaltevoNecklaceDPSShared.m_equipStatusEffect = zaltevoNecklaceDPSStatusEffect;
 
 
             CustomItem zaltevoNecklaceDPSItem = new CustomItem(zaltevoNecklaceDPSPrefab, false, zaltevoNecklaceDPSConfig);
@@ -196,18 +196,18 @@ namespace QuanoDex
 
             ItemDrop.ItemData.SharedData zaltevoNecklaceMageShared = zaltevoNecklaceMagePrefab.GetComponent<ItemDrop>().m_itemData.m_shared;
             zaltevoNecklaceMageShared.m_icons = new Sprite[] { zaltevoNecklaceMageIcon };
-            var status1 = ScriptableObject.CreateInstance<SE_CollierZaltevoMage>();
-            status1.name = "SE_CollierZaltevo_Mage";
-            status1.m_name = "Collier du Mage";
-            status1.m_icon = zaltevoNecklaceMageIcon;
-            status1.m_tooltip = "+10% aux skills de magie, +30% de regen d'eitr, +50 d'eitr max.";
+            var zaltevoNecklaceMageStatusEffect = ScriptableObject.CreateInstance<SE_CollierZaltevoMage>();
+            zaltevoNecklaceMageStatusEffect.name = "SE_CollierZaltevo_Mage";
+            zaltevoNecklaceMageStatusEffect.m_name = "Collier du Mage";
+            zaltevoNecklaceMageStatusEffect.m_icon = zaltevoNecklaceMageIcon;
+            zaltevoNecklaceMageStatusEffect.m_tooltip = "+10% aux skills de magie, +30% de regen d'eitr, +50 d'eitr max.";
             // The +50 eitr is a flat amount that FoodTotalsFromZaltevoNecklacesPatch adds. The
             // skill value is added flat to the BloodMagic and ElementalMagic levels. 1.3
             // multiplies eitr regen.
-            status1.SetEitr(50f);
-            status1.SetSkill(10f);
-            status1.SetRegenModifier(1.3f);
-            zaltevoNecklaceMageShared.m_equipStatusEffect = status1;
+            zaltevoNecklaceMageStatusEffect.SetEitr(50f);
+            zaltevoNecklaceMageStatusEffect.SetSkill(10f);
+            zaltevoNecklaceMageStatusEffect.SetRegenModifier(1.3f);
+            zaltevoNecklaceMageShared.m_equipStatusEffect = zaltevoNecklaceMageStatusEffect;
 
             CustomItem zaltevoNecklaceMageItem = new CustomItem(zaltevoNecklaceMagePrefab, false, zaltevoNecklaceMageConfig);
             ItemManager.Instance.AddItem(zaltevoNecklaceMageItem);
@@ -237,15 +237,15 @@ namespace QuanoDex
 
             ItemDrop.ItemData.SharedData zaltevoNecklaceTankShared = zaltevoNecklaceTankPrefab.GetComponent<ItemDrop>().m_itemData.m_shared;
             zaltevoNecklaceTankShared.m_icons = new Sprite[] { zaltevoNecklaceTankIcon };
-            var status2 = ScriptableObject.CreateInstance<SE_CollierZaltevoTank>();
-            status2.name = "SE_CollierZaltevo_Tank";
-            status2.m_name = "Collier du Gardien";
-            status2.m_icon = zaltevoNecklaceTankIcon;
-            status2.m_tooltip = "+10% de vie totale finale et +15% de régénération de vie.";
+            var zaltevoNecklaceTankStatusEffect = ScriptableObject.CreateInstance<SE_CollierZaltevoTank>();
+            zaltevoNecklaceTankStatusEffect.name = "SE_CollierZaltevo_Tank";
+            zaltevoNecklaceTankStatusEffect.m_name = "Collier du Gardien";
+            zaltevoNecklaceTankStatusEffect.m_icon = zaltevoNecklaceTankIcon;
+            zaltevoNecklaceTankStatusEffect.m_tooltip = "+10% de vie totale finale et +15% de régénération de vie.";
             // 0.1 is a fraction that FoodTotalsFromZaltevoNecklacesPatch reads: max health ×1.1.
-            status2.SetHealthPercentBonus(0.1f);
-            status2.SetHealthRegenMultiplier(1.15f);
-            zaltevoNecklaceTankShared.m_equipStatusEffect = status2;
+            zaltevoNecklaceTankStatusEffect.SetHealthPercentBonus(0.1f);
+            zaltevoNecklaceTankStatusEffect.SetHealthRegenMultiplier(1.15f);
+            zaltevoNecklaceTankShared.m_equipStatusEffect = zaltevoNecklaceTankStatusEffect;
 
             CustomItem zaltevoNecklaceTankItem = new CustomItem(zaltevoNecklaceTankPrefab, false, zaltevoNecklaceTankConfig);
             ItemManager.Instance.AddItem(zaltevoNecklaceTankItem);
