@@ -774,7 +774,7 @@ namespace QuanoDex
                 if (__instance == null) return;
 
                 
-                var seman = ((Character)__instance).GetSEMan();
+                var seman = __instance.GetSEMan();
                 if (seman == null) return;
                 
                 float ringTankHealthPercent = 0f;
