@@ -101,7 +101,7 @@ namespace QuanoDex
 
         private void AddColliers()
         {
-            // 1. Collier Voilier (existant)
+            // 1. Collier Voilier
             GameObject zaltevoNecklacePrefab = Jewelcrafting.API.CreateNecklaceFromTemplate("Red", Color.red);
             Jewelcrafting.API.MarkJewelry(zaltevoNecklacePrefab);
             // The name must start with "JC_Necklace_Zaltevo" so that Patch_IsNeckItem lets it
@@ -259,7 +259,7 @@ namespace QuanoDex
                 }
             };
 
-            // 5. Ajout des anneaux ici
+            // 5. Ajout des anneaux
             AddRings();
         }
         
